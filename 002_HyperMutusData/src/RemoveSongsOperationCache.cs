@@ -1,0 +1,42 @@
+using System.Linq;
+using System.Xml.Linq;
+using System.Collections.Generic;
+
+using Branetor.Wpf.Document;
+
+namespace HyperMutus.Data
+{
+	public class RemoveSongsOperationCache : IOperationCache
+	{
+		readonly MutusDocument _document;
+		readonly IDictionary<int, XElement> _songElementDictionary;
+		/// <summary>
+		/// Keys are IDs and values are the removed elements, kept so that Reverse can put them
+		/// back.
+		/// </summary>
+		public RemoveSongsOperationCache(MutusDocument document, IDictionary<int, XElement> songElementDictionary)
+		{
+			_document = document;
+			_songElementDictionary = songElementDictionary;
+		}
+
+		/// <summary>
+		/// 自身が表す操作を実行する．
+		/// </summary>
+		public void Do()
+		{
+			// Removal goes through RemoveQuestions with the stored IDs.
+			_document.RemoveQuestions(_songElementDictionary.Keys.ToArray());
+		}
+
+		/// <summary>
+		/// 自身が表す操作を（実行後の状態から）取り消す．
+		/// </summary>
+		public void Reverse()
+		{
+			// Undo adds the kept elements back under QuestionsElement, at the end and not at their
+			// old positions.
+			_document.QuestionsElement.Add(_songElementDictionary.Values.ToArray());
+		}
+	}
+}
