@@ -6,11 +6,7 @@ using System.IO;
 using System.Xml;
 using System.Xml.Linq;
 
-using DranovexMP3TagLib;
-using DranovexMP3TagLib.Frame;
-
 using Branetor.Wpf.Document;
-using Branetor.CollectionTools;
 
 
 namespace HyperMutus.Data

@@ -6,7 +6,7 @@ using System.Xml.Linq;
 using System.IO;
 using System.Text;
 
-using Aldentea.Wpf.Document;
+using Branetor.Wpf.Document;
 
 namespace HyperMutus.Data
 {
