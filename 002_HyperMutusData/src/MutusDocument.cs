@@ -652,7 +652,7 @@ namespace HyperMutus.Data
 				// file C:\m\a\b.mp3 give a\b.mp3.
 				if (song_file_name.Contains(SongsRoot))
 				{
-					Song.SetFileNameElement(element, song_file_name.Substring(SongsRoot.Length).TrimStart('\\'));
+					Song.SetFileNameElement(element, song_file_name.Substring(SongsRoot.Length).TrimStart(Path.DirectorySeparatorChar));
 				}
 			}
 			string songs_root = SongsRoot;
@@ -661,7 +661,7 @@ namespace HyperMutus.Data
 			// empty result drops the attribute, meaning the document's folder.
 			if (SongsRoot.Contains(document_directory))
 			{
-				songs_root = SongsRoot.Substring(document_directory.Length).TrimStart('\\');
+				songs_root = SongsRoot.Substring(document_directory.Length).TrimStart(Path.DirectorySeparatorChar);
 			}
 			saved.Root.Element(SONGS_ELEMENT).SetAttributeValue(SONG_PATH_ATTRIBUTE, string.IsNullOrEmpty(songs_root) ? null : songs_root);
 
