@@ -90,9 +90,9 @@ namespace HyperMutus.Data
 		{
 			// The root is marked as version 3.0 on every initialize.
 			Document.Root.SetAttributeValue("version", "3.0");
-			// Removing an element from a live Elements() sequence while looping over it can end
-			// the loop early, so some unknown elements may survive.
-			foreach (XElement element in Document.Root.Elements())
+			// ToList takes a snapshot, since removing from the live Elements() sequence would end
+			// the loop early.
+			foreach (XElement element in Document.Root.Elements().ToList())
 			{
 				if (ElementNames.Contains(element.Name.LocalName))
 				{

@@ -43,11 +43,10 @@ namespace HyperMutus.Data
         {
             get
             {
-                // First throws when no song matches, so Song never returns null, and the ????
-                // branch in ToString is never reached.
+                // Null when no song matches, which ToString shows as ????.
                 return ParentRoot.Element("songs").Elements("song").Where(song_elem =>
                     PrimitiveItem.CheckID(song_elem, this.SongID)).Select(song_elem =>
-                        Song.CreateFrom(song_elem)).First();
+                        Song.CreateFrom(song_elem)).FirstOrDefault();
 
             }
         }

@@ -199,7 +199,8 @@ namespace HyperMutus.Data
 				string message = string.Format("{1} を使用している問題 {0}問も同時に削除されます．よろしいですか？", removed_questions.Count(), string.IsNullOrEmpty(song.Title) ? Path.GetFileName(song.FileName) : song.Title);
 				// Cancelling leaves the song and all its questions untouched.
 				if (!Confirm(message)) return false;	// キャンセルした場合は，falseを返して処理を終了する．
-				foreach (Question question in removed_questions)
+				// ToArray takes a snapshot, so removing questions does not end the lazy query early.
+				foreach (Question question in removed_questions.ToArray())
 				{
 					RemoveQuestion(question);
 				}
@@ -675,8 +676,7 @@ namespace HyperMutus.Data
 
 		protected override bool LoadDocument(string fileName)
 		{
-			// This extension test is case-sensitive, unlike the one in SaveDocument.
-			IOMode mode = Path.GetExtension(fileName) == ".mtq" ? IOMode.Mtq : IOMode.Mtu;
+			IOMode mode = Path.GetExtension(fileName).ToLower() == ".mtq" ? IOMode.Mtq : IOMode.Mtu;
 			using (XmlReader reader = XmlReader.Create(fileName))
 			{
                 try
@@ -786,9 +786,7 @@ namespace HyperMutus.Data
 					{
 						song.Add(new XAttribute("sabi_pos", sabiPos.Value));
 					}
-					// Throws when the sabipos attribute is missing, since Remove is called on
-					// null.
-					sabiPosAttribute.Remove();
+					if (sabiPosAttribute != null) sabiPosAttribute.Remove();
 
 					// 古い属性の削除
 					XAttribute attr = song.Attribute("playpos");

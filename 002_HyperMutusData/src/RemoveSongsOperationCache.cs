@@ -25,8 +25,8 @@ namespace HyperMutus.Data
 		/// </summary>
 		public void Do()
 		{
-			// Removal goes through RemoveQuestions with the stored IDs.
-			_document.RemoveQuestions(_songElementDictionary.Keys.ToArray());
+			// Redo removes the same songs again by their IDs.
+			_document.RemoveSongs(_songElementDictionary.Keys.ToArray());
 		}
 
 		/// <summary>

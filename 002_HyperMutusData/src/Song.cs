@@ -13,8 +13,7 @@ namespace HyperMutus.Data {
     public class Song : PrimitiveItem, ISong {
         public const string ELEMENT_NAME = "song";
         /// <summary>
-        /// Compared as written against Path.GetExtension, so an upper-case extension such as ".MP3"
-        /// does not match and its tags are not read.
+        /// Compared with the lower-cased Path.GetExtension, so ".MP3" matches too.
         /// </summary>
         private static string[] mp3Extensions = new[] { ".mp3", ".rmp" };
 
@@ -169,7 +168,7 @@ namespace HyperMutus.Data {
             FileName = fileName;
             // FileName is always stored; tags are read only for the listed extensions, so other
             // files keep the title, artist and chorus position they already had.
-            if (mp3Extensions.Contains(Path.GetExtension(fileName))) LoadInformation();
+            if (mp3Extensions.Contains(Path.GetExtension(fileName).ToLower())) LoadInformation();
         }
 
         public void LoadInformation() {
@@ -202,7 +201,7 @@ namespace HyperMutus.Data {
             // The prefix test is plain text, so with old root "C:\a" a file "C:\ab\x.mp3" also
             // moves. Example: old "C:\a", new "D:\b", file "C:\a\x.mp3" gives "D:\b\x.mp3".
             if (FileName.IndexOf(oldSongsRoot) == 0) {
-                FileName = Path.Combine(newSongsRoot, FileName.Substring(oldSongsRoot.Length));
+                FileName = Path.Combine(newSongsRoot, FileName.Substring(oldSongsRoot.Length).TrimStart(Path.DirectorySeparatorChar));
             }
         }
 

@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Branetor.Wpf.Document;
+using Xunit;
+
+namespace HyperMutus.Data.Tests
+{
+	/// <summary>
+	/// Faults of the document model that gave wrong results on good input.
+	/// </summary>
+	public class FaultTests : IDisposable
+	{
+		readonly TestFiles files = new TestFiles();
+
+		public void Dispose()
+		{
+			files.Dispose();
+		}
+
+		[Fact]
+		public void SongPathsFollowUpperCaseExtensionAndNewRoot()
+		{
+			string path = files.WriteMp3("LOUD.MP3");
+			new Song { FileName = path, Title = "Loud", Artist = "Band", SabiPos = 3M }.SaveInformation();
+			var document = files.Open("set.mtu", TestFiles.Mtu30);
+
+			var song = document.GetSong(document.AddSong(path).Value);
+			Assert.Equal(("Loud", "Band", 3M), (song.Title, song.Artist, song.SabiPos));
+
+			string newRoot = Path.Combine(files.Folder, "moved");
+			document.ChangeSongPath(newRoot);
+			Assert.Equal(newRoot, document.SongsRoot);
+			Assert.Equal(Path.Combine(newRoot, "sub/two.mp3"), document.GetSong(2).FileName);
+			Assert.Equal(Path.Combine(newRoot, "LOUD.MP3"), song.FileName);
+		}
+
+		[Fact]
+		public void RemovingSongRemovesAllItsQuestionsAlsoWhenDoneAgain()
+		{
+			var document = files.Open("set.mtu", TestFiles.Mtu30);
+			document.ConfirmMethod = message => true;
+			document.ConfirmCollectivelyMethod = message => ConfirmCollectivelyAnswer.Yes;
+
+			Assert.True(document.RemoveSong(document.GetSong(2)));
+			Assert.Equal(new[] { 1 }, document.Questions.Select(q => q.ID));
+
+			new RemoveSongsOperationCache(document, new Dictionary<int, XElement> { { 1, null } }).Do();
+			Assert.Empty(document.Songs);
+			Assert.Empty(document.Questions);
+		}
+
+		[Fact]
+		public void OpensUpperCaseMtqAndOldSongWithoutSabiposAndDropsAllUnknownElements()
+		{
+			var document = files.Open("SET.MTQ", @"<mutus version=""3.0"">
+	<songs><song id=""1""><title>T</title><file_name>one.mp3</file_name></song></songs>
+	<questions />
+</mutus>");
+			Assert.Equal("T", document.GetSong(1).Title);
+
+			document.Document.Root.Add(new XElement("unknown1"), new XElement("unknown2"));
+			Assert.True(document.Open(files.Write("set.mtu", TestFiles.Mtu30)));
+			Assert.Equal(new[] { "questions", "songs", "players", "logs" },
+				document.Document.Root.Elements().Select(e => e.Name.LocalName));
+
+			var plain = new MutusDocument();
+			Assert.True(plain.Open(files.Write("old.mtu", @"<mutus version=""2.21"">
+	<songs current_directory=""" + files.Folder + @""">
+		<category name=""default""><song id=""1""><title>Old</title><filename>old.mp3</filename></song></category>
+	</songs>
+</mutus>")));
+			Assert.Equal(Path.Combine(files.Folder, "old.mp3"), plain.GetSong(1).FileName);
+			Assert.Equal(0M, plain.GetSong(1).SabiPos);
+		}
+
+		[Fact]
+		public void IntroQuestionWithMissingSongShowsQuestionMarks()
+		{
+			var document = files.Open("set.mtu", TestFiles.Mtu30.Replace(@"id=""3"" song_id=""2""", @"id=""3"" song_id=""9"""));
+
+			var question = document.IntroQuestions.Single(q => q.ID == 3);
+			Assert.Null(question.Song);
+			Assert.Equal("[intro]????", question.ToString());
+		}
+	}
+}
