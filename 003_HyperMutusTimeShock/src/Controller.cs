@@ -24,6 +24,10 @@ namespace HyperMutus.TimeShock
 		{
 			// Files reopened from the history are read-only unless develop mode is on.
 			this.openAsReadOnlyFromFileHistory = !(MySettings.DevelopMode);
+			this.Document = new MutusIntroDocument();
+			// The window raises Initialized inside InitializeComponent, so these are joined here.
+			this.Initialized += this.Window_Initialized;
+			this.Closed += this.MainWindow_Closed;
 		}
 
 		/// <summary>
@@ -77,6 +81,7 @@ namespace HyperMutus.TimeShock
 				this.Width = this.MySettings.WindowRect.Width;
 				this.Height = this.MySettings.WindowRect.Height;
 			}
+			this.FontSize = this.MySettings.FontSize;
 
 		}
 
@@ -415,16 +420,7 @@ namespace HyperMutus.TimeShock
 						using (var sw = new StreamWriter(fs, dlg.MyConfig.Encoding))
 						{
 							sw.NewLine = dlg.MyConfig.LineBreakString;
-							foreach (var order in this.MutusDocument.Orders)
-							{
-								// SingleOrDefault throws if an order carries more than one setname
-								// memo. The catch below reports that as an error.
-								var setname = order.Memos.SingleOrDefault((m) => (m.Code == "setname"));
-								if (setname != null) sw.WriteLine(setname.Value);
-
-								var question = (IntroQuestion)this.MutusDocument.GetQuestion(order.QuestionID);
-								sw.WriteLine(string.Format("{0}{2}{1}", question.Song.Title, question.Song.Artist, dlg.MyConfig.SeparatorString));
-							}
+							WriteQuestionSet(sw, this.MutusDocument, dlg.MyConfig.SeparatorString);
 						}
 						MessageBox.Show("出力が完了しました。");
 					}
@@ -433,6 +429,23 @@ namespace HyperMutus.TimeShock
 				{
 					MessageBox.Show(excpt.Message, "エラー");
 				}
+			}
+		}
+
+		/// <summary>
+		/// 出題リストを，セット名の行と「曲名（区切り）アーティスト名」の行で書き出します．
+		/// </summary>
+		internal static void WriteQuestionSet(TextWriter writer, MutusIntroDocument document, string separator)
+		{
+			foreach (var order in document.Orders)
+			{
+				// SingleOrDefault throws if an order carries more than one setname
+				// memo. The callers report that as an error.
+				var setname = order.Memos.SingleOrDefault((m) => (m.Code == "setname"));
+				if (setname != null) writer.WriteLine(setname.Value);
+
+				var question = (IntroQuestion)document.GetQuestion(order.QuestionID);
+				writer.WriteLine(string.Format("{0}{2}{1}", question.Song.Title, question.Song.Artist, separator));
 			}
 		}
 		#endregion OutputQuestionSet

@@ -55,6 +55,14 @@ namespace Branetor.Wpf.Application
 		}
 
 		/// <summary>
+		/// いつでも実行できるコマンドの CanExecute ハンドラです。
+		/// </summary>
+		protected void Always_CanExecute(object sender, CanExecuteRoutedEventArgs e)
+		{
+			e.CanExecute = true;
+		}
+
+		/// <summary>
 		/// 保存の前に呼ばれます。falseを返すと保存を取りやめます。
 		/// </summary>
 		protected virtual bool ConfirmToSave()
