@@ -14,7 +14,7 @@ namespace HyperMutus
 	{
 		public DialogWithSong()
 		{
-			SongPlayer.MediaOpened += (sender, e) => { MediaOpened(this, e); };
+			SongPlayer.MediaOpened += (sender, e) => { MediaOpened(this, e); CommandManager.InvalidateRequerySuggested(); };
 			this.CommandBindings.Add(new CommandBinding(MediaCommands.Play, (sender, e) => { SongPlayer.Play(); }, Opened_CanExecute));
 			this.CommandBindings.Add(new CommandBinding(MediaCommands.Pause, (sender, e) => { SongPlayer.Pause(); }, Opened_CanExecute));
 			this.CommandBindings.Add(new CommandBinding(MediaCommands.Stop, (sender, e) => { SongPlayer.Stop(); }, Opened_CanExecute));
