@@ -34,9 +34,12 @@ namespace HyperMutus.Data
 		/// </summary>
 		public void Reverse()
 		{
-			// Undo adds the kept elements back under QuestionsElement, at the end and not at their
-			// old positions.
-			_document.QuestionsElement.Add(_songElementDictionary.Values.ToArray());
+			// Undo adds the kept elements back among the songs, at the end and not at their old
+			// positions.
+			foreach (XElement songElement in _songElementDictionary.Values)
+			{
+				_document.AddSong(songElement);
+			}
 		}
 	}
 }

@@ -38,7 +38,7 @@ namespace HyperMutus.Data.Tests
 		}
 
 		[Fact]
-		public void RemovingSongRemovesAllItsQuestionsAlsoWhenDoneAgain()
+		public void RemovingSongRemovesAllItsQuestionsAlsoWhenDoneAgainAndUndoneRestoresTheSong()
 		{
 			var document = files.Open("set.mtu", TestFiles.Mtu30);
 			document.ConfirmMethod = message => true;
@@ -47,8 +47,13 @@ namespace HyperMutus.Data.Tests
 			Assert.True(document.RemoveSong(document.GetSong(2)));
 			Assert.Equal(new[] { 1 }, document.Questions.Select(q => q.ID));
 
-			new RemoveSongsOperationCache(document, new Dictionary<int, XElement> { { 1, null } }).Do();
+			var cache = new RemoveSongsOperationCache(document, new Dictionary<int, XElement> { { 1, document.Document.Root.Element("songs").Element("song") } });
+			cache.Do();
 			Assert.Empty(document.Songs);
+			Assert.Empty(document.Questions);
+
+			cache.Reverse();
+			Assert.Equal(new[] { 1 }, document.Songs.Select(s => s.ID));
 			Assert.Empty(document.Questions);
 		}
 
