@@ -64,10 +64,10 @@ namespace HyperMutus.Data
                                 var current_id = ((int?)idatt).Value;
                                 // An incoming id that is already a key in this dictionary is a
                                 // duplicate: the element gets a fresh id and the old-to-new pair
-                                // is stored in convertion.
+                                // is stored in convertion, the latest pair for a repeated id.
                                 if (Keys.Any(key => key == current_id))
                                 {
-                                    convertion.Add(current_id, SetID((XElement)se));
+                                    convertion[current_id] = SetID((XElement)se);
                                 }
                             }
                         }
@@ -93,12 +93,11 @@ namespace HyperMutus.Data
                         }
                         else
                         {
-                            // Unlike Parent_Changed, there is no _reviving check here, so a
-                            // revived element with a registered id is always renumbered.
+                            // As in Parent_Changed, a revived element keeps its own id.
                             var current_id = ((int?)idatt).Value;
-                            if (Keys.Any(key => key == current_id))
+                            if (!_reviving && Keys.Any(key => key == current_id))
                             {
-                                convertion.Add(current_id, SetID((XElement)se));
+                                convertion[current_id] = SetID((XElement)se);
                             }
                         }
                     }

@@ -90,5 +90,24 @@ namespace HyperMutus.Data.Tests
 			Assert.Null(question.Song);
 			Assert.Equal("[intro]????", question.ToString());
 		}
+
+		[Fact]
+		public void DuplicateIdsAreRenumberedEachTimeAndRevivedLogKeepsItsId()
+		{
+			var document = new MutusIntroDocument();
+			int id = document.AddSong(Song.CreateElement()).Value;
+			document.AddSong(new XElement("song", new XAttribute("id", id)));
+			document.AddSong(new XElement("song", new XAttribute("id", id)));
+			Assert.Equal(3, document.Songs.Select(s => s.ID).Distinct().Count());
+
+			var logs = new XElement("logs");
+			var manager = new IDManager(logs, "log");
+			var log = new XElement("log");
+			logs.Add(log);
+			log.Remove();
+			manager.Revive(1);
+			Assert.Equal(1, (int)log.Attribute("id"));
+			Assert.Single(manager);
+		}
 	}
 }
