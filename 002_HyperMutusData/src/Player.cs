@@ -219,16 +219,16 @@ namespace HyperMutus.Data {
 
         /// <summary>
         /// Subclasses are never equal, because the exact type must be Player. ID and Name together
-        /// decide equality, so renaming a player changes its equality and hash; one held in a
-        /// hashed collection is then lost.
+        /// decide equality; the hash is of ID alone, so a renamed player held in a hashed
+        /// collection is still found.
         /// </summary>
         public override bool Equals(object obj) {
             return obj != null && obj.GetType() == typeof(Player) && ((Player)obj).ID == this.ID && ((Player)obj).Name == this.Name;
         }
 
         public override int GetHashCode() {
-            // Throws if Name is null, which it is when there is no name element.
-            return this.ID.GetHashCode() ^ this.Name.GetHashCode();
+            // Name is left out: it changes on renaming, and is null when there is no name element.
+            return this.ID.GetHashCode();
         }
     }
 

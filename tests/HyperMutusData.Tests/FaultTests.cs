@@ -109,5 +109,16 @@ namespace HyperMutus.Data.Tests
 			Assert.Equal(1, (int)log.Attribute("id"));
 			Assert.Single(manager);
 		}
+
+		[Fact]
+		public void RenamedOrNamelessPlayerIsFoundInAHashSet()
+		{
+			var document = files.Open("set.mtu", TestFiles.Mtu30.Replace("</players>", @"<player id=""2"" /></players>"));
+			var held = new HashSet<Player>(document.Players);
+
+			var taro = document.Players.First();
+			taro.Name = "Jiro";
+			Assert.Contains(taro, held);
+		}
 	}
 }
