@@ -12,9 +12,9 @@ namespace HyperMutus.Data
 			{
 				Log log = (Log)value;
 
-				// Placeholder {0} is never used, so the ID does not appear, e.g. "Taro,○=10"; a
-				// PlayerID with no matching player throws.
-				return string.Format("{1},{2}={3}",new object[]{log.ID,log.PlayerID.HasValue ? log.Player.Name : "--" , log.Code, log.Value});
+				// Placeholder {0} is never used, so the ID does not appear, e.g. "Taro,○=10"; no
+				// PlayerID, or one with no matching player, shows "--".
+				return string.Format("{1},{2}={3}",new object[]{log.ID,log.Player != null ? log.Player.Name : "--" , log.Code, log.Value});
 			}
 			else
 			{
