@@ -650,17 +650,17 @@ namespace HyperMutus.Data
 			{
 				string song_file_name = Song.GetFileNameElementValue(element);
 				// Song paths under SongsRoot are stored relative to it, for example root C:\m and
-				// file C:\m\a\b.mp3 give a\b.mp3.
-				if (song_file_name.Contains(SongsRoot))
+				// file C:\m\a\b.mp3 give a\b.mp3; a file in C:\m2 stays as it is.
+				if (song_file_name.StartsWith(SongsRoot.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
 				{
 					Song.SetFileNameElement(element, song_file_name.Substring(SongsRoot.Length).TrimStart(Path.DirectorySeparatorChar));
 				}
 			}
 			string songs_root = SongsRoot;
 			string document_directory = Path.GetDirectoryName(fileName);
-			// The songs root is stored relative to the file's folder when it lies inside it; an
-			// empty result drops the attribute, meaning the document's folder.
-			if (SongsRoot.Contains(document_directory))
+			// The songs root is stored relative to the file's folder when it is or lies inside it;
+			// an empty result drops the attribute, meaning the document's folder.
+			if ((SongsRoot + Path.DirectorySeparatorChar).StartsWith(document_directory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
 			{
 				songs_root = SongsRoot.Substring(document_directory.Length).TrimStart(Path.DirectorySeparatorChar);
 			}

@@ -198,9 +198,9 @@ namespace HyperMutus.Data {
 
         
         public void ChangeRoot(string oldSongsRoot, string newSongsRoot) {
-            // The prefix test is plain text, so with old root "C:\a" a file "C:\ab\x.mp3" also
-            // moves. Example: old "C:\a", new "D:\b", file "C:\a\x.mp3" gives "D:\b\x.mp3".
-            if (FileName.IndexOf(oldSongsRoot) == 0) {
+            // Only files inside the old root move, so "C:\ab\x.mp3" stays with old root "C:\a".
+            // Example: old "C:\a", new "D:\b", file "C:\a\x.mp3" gives "D:\b\x.mp3".
+            if (FileName.StartsWith(oldSongsRoot.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal)) {
                 FileName = Path.Combine(newSongsRoot, FileName.Substring(oldSongsRoot.Length).TrimStart(Path.DirectorySeparatorChar));
             }
         }

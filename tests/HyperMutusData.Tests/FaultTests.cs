@@ -92,6 +92,31 @@ namespace HyperMutus.Data.Tests
 		}
 
 		[Fact]
+		public void SongsAndSongsRootBesideAFolderOfTheSamePrefixKeepTheirPaths()
+		{
+			var document = files.Open("set.mtu", TestFiles.Mtu30);
+			string sibling = Path.Combine(files.Folder, "m2", "x.wav");
+			int id = document.AddSong(sibling).Value;
+			document.SongsRoot = Path.Combine(files.Folder, "m");
+
+			string saved = Path.Combine(files.Folder, "saved.mtu");
+			Assert.True(document.SaveAs(saved));
+			var reopened = new MutusIntroDocument();
+			Assert.True(reopened.Open(saved));
+			Assert.Equal(sibling, reopened.GetSong(id).FileName);
+
+			document.SongsRoot = Path.Combine(files.Folder, "d2");
+			saved = Path.Combine(Directory.CreateDirectory(Path.Combine(files.Folder, "d")).FullName, "saved.mtu");
+			Assert.True(document.SaveAs(saved));
+			Assert.True(reopened.Open(saved));
+			Assert.Equal(Path.Combine(files.Folder, "d2"), reopened.SongsRoot);
+
+			document.SongsRoot = Path.Combine(files.Folder, "m");
+			document.ChangeSongPath(Path.Combine(files.Folder, "n"));
+			Assert.Equal(sibling, document.GetSong(id).FileName);
+		}
+
+		[Fact]
 		public void DuplicateIdsAreRenumberedEachTimeAndRevivedLogKeepsItsId()
 		{
 			var document = new MutusIntroDocument();
