@@ -481,6 +481,7 @@ namespace HyperMutus.Data
 									ChangeType = NoChangeType.Add
 								});
 								NotifyPropertyChanged("NumberedQuestions");
+								NotifyPropertyChanged("UnnumberedQuestions");
 							}
 							break;
 						}
