@@ -279,6 +279,9 @@ namespace HyperMutus.TimeShock {
 			if (timer != null) {
 				timer.Stop();
 			}
+			foreach (var player in introPlayers) {
+				player.Close();
+			}
 			introPlayers.Clear();
 			if (playIntroQuestionDialog != null) {
 				playIntroQuestionDialog.Close();
