@@ -82,28 +82,28 @@ namespace HyperMutus.Data
             // between the read and the write.
             add
             {
-                PropertyChangedEventHandler handler = this._propertyChanged;
-                PropertyChangedEventHandler handler2;
+                PropertyChangedEventHandler current = this._propertyChanged;
+                PropertyChangedEventHandler expected;
                 do
                 {
-                    handler2 = handler;
-                    PropertyChangedEventHandler handler3 =
-                        (PropertyChangedEventHandler)Delegate.Combine(handler2, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref this._propertyChanged, handler3, handler2);
-                } while (handler != handler2);
+                    expected = current;
+                    PropertyChangedEventHandler updated =
+                        (PropertyChangedEventHandler)Delegate.Combine(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref this._propertyChanged, updated, expected);
+                } while (current != expected);
             }
             remove
             {
-                PropertyChangedEventHandler handler = this._propertyChanged;
-                PropertyChangedEventHandler handler2;
+                PropertyChangedEventHandler current = this._propertyChanged;
+                PropertyChangedEventHandler expected;
                 do
                 {
-                    handler2 = handler;
-                    PropertyChangedEventHandler handler3
-                        = (PropertyChangedEventHandler)Delegate.Remove(handler2, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref _propertyChanged,
-                        handler3, handler2);
-                } while (handler != handler2);
+                    expected = current;
+                    PropertyChangedEventHandler updated
+                        = (PropertyChangedEventHandler)Delegate.Remove(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref _propertyChanged,
+                        updated, expected);
+                } while (current != expected);
             }
         }
 
