@@ -604,20 +604,20 @@ namespace HyperMutus.Data
 				switch (direction)
 				{
 					case DirectionSlidingNo.Increment:
-						method = song => song.No += 1;
+						method = question => question.No += 1;
 						break;
 
 					case DirectionSlidingNo.Decrement:
-						method = song => song.No -= 1;
+						method = question => question.No -= 1;
 						break;
 				}
 
 				// The query is lazy and is evaluated while the numbers are being changed. Each
 				// question is selected against the range captured before the shift began, so the
 				// outcome relies on evaluating an element before the next one is changed.
-				foreach (Question song in questions)
+				foreach (Question question in questions)
 				{
-					method(song);
+					method(question);
 				}
 			}
 			finally

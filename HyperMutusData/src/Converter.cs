@@ -13,8 +13,8 @@ namespace HyperMutus.Data
 
 		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
-			Question document = value as Question;
-			if (document == null)
+			Question question = value as Question;
+			if (question == null)
 			{
 				return string.Empty;
 			}
@@ -44,17 +44,17 @@ namespace HyperMutus.Data
 			{
 				case Numbering.No:
 					// A question with no No shows "--", e.g. "--. " followed by the question text.
-					numbering = string.Format("{0}. ", (document.No.HasValue) ? document.No.Value.ToString() : "--");
+					numbering = string.Format("{0}. ", (question.No.HasValue) ? question.No.Value.ToString() : "--");
 					break;
 				case Numbering.Id:
 					// The ID form is bracketed, e.g. "[12] " then the question text.
-					numbering = string.Format("[{0}] ", document.ID);
+					numbering = string.Format("[{0}] ", question.ID);
 					break;
 				default:
 					numbering = string.Empty;
 					break;
 			}
-			return (string.Format("{0}{1}", numbering, document.ToString()));
+			return (string.Format("{0}{1}", numbering, question.ToString()));
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

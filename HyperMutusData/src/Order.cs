@@ -84,17 +84,17 @@ namespace HyperMutus.Data
                 // without touching the element.
                 if(MainLogCode != value)
                 {
-                    int item;
+                    int score;
                     switch (value)
                     {
                         case "×":
-                            item = -1;break;
+                            score = -1;break;
                         case "○":
-                            item = 1;break;
+                            score = 1;break;
                         // Setting － while a ○ or × log exists rewrites that log to －, after which
                         // MainLog finds nothing and the next setting adds a new log.
                         case "－":
-                            item = 0;break;
+                            score = 0;break;
                         default:
                             throw new ArgumentException("'○'，'×', '－'のいずれかしか受け付けないんだ．", "value");
                     }
@@ -102,7 +102,7 @@ namespace HyperMutus.Data
                     {
                         // Adds a log with no player and a score of 1 for ○, -1 for × and 0 for －;
                         // an existing main log only has its code changed, not its value.
-                        this.AddLog(value, item); 
+                        this.AddLog(value, score); 
                     }
                     else
                     {

@@ -24,9 +24,9 @@ namespace HyperMutus.Data {
         /// </summary>
         public decimal SabiPos {
             get {
-                var saviPosAttribute = _element.Attribute(SABIPOS_ATTRIBUTE);
-                if (saviPosAttribute != null) {
-                    return (Decimal)saviPosAttribute;
+                var sabiPosAttribute = _element.Attribute(SABIPOS_ATTRIBUTE);
+                if (sabiPosAttribute != null) {
+                    return (Decimal)sabiPosAttribute;
                 }
                 else {
                     return 0.0M;
