@@ -25,8 +25,7 @@ namespace HyperMutus.Data
 			{
 				// Only a real change writes the attribute and raises notifications; setting null
 				// removes the attribute.
-				int? old_player_id = PlayerID;
-				if (old_player_id != value)
+				if (PlayerID != value)
 				{
 					_element.SetAttributeValue(PLAYER_ID_ATTRIBUTE, value);
 					NotifyPropertyChanged("PlayerID");

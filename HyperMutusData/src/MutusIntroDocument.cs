@@ -112,7 +112,7 @@ namespace HyperMutus.Data
 					if (!string.IsNullOrEmpty(category_name) && category_name != "default")
 					{
 						// "default" and empty names are treated as no category.
-						intro_question.Category = (string)category_name;
+						intro_question.Category = category_name;
 					}
 					XAttribute no_att = song_element.Attribute("no");
 					// Anything but "practice", a missing attribute included, gets the next number;

@@ -63,9 +63,8 @@ namespace HyperMutus.Data
             get
             {
                 // Only the first log coded ○ or × counts; a log coded － is never picked up here.
-                var mainLog = Logs.Where(l => l.Code == "○" || l.Code == "×").
+                return Logs.Where(l => l.Code == "○" || l.Code == "×").
                     FirstOrDefault();
-                return mainLog;
             }
         }
 

@@ -51,7 +51,7 @@ namespace HyperMutus.Data
         {
             get
             {
-                return (string)(XAttribute)_element.Attribute(CATEGORY_ATTRIBUTE);
+                return (string)_element.Attribute(CATEGORY_ATTRIBUTE);
             }
             set
             {

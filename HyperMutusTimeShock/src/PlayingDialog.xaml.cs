@@ -175,8 +175,7 @@ namespace HyperMutus.TimeShock {
 		}
 
 		private void AddNextIntroPlayer() {
-			var question = _playingQuestionQueue.Dequeue();
-			AddIntroPlayer(question);
+			AddIntroPlayer(_playingQuestionQueue.Dequeue());
 		}
 
 		private void AddIntroPlayer(HyperMutus.Data.IntroQuestion question) {
@@ -359,8 +358,7 @@ namespace HyperMutus.TimeShock {
 		}
 
 		private void Play_Executed(object sender, ExecutedRoutedEventArgs e) {
-			var question = (HyperMutus.Data.IntroQuestion)e.Parameter;
-			PlaySong(question);
+			PlaySong((HyperMutus.Data.IntroQuestion)e.Parameter);
 		}
 
 		private void Play_CanExecute(object sender, CanExecuteRoutedEventArgs e) {
