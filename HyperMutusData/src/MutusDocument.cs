@@ -546,7 +546,7 @@ namespace HyperMutus.Data
 			return Player.CreateFrom(playerElement);
 		}
 		#endregion
-		#endregion CollectionA
+		#endregion
 		#region データの出力（テキスト）
 
 		public void OutputSongsList(Stream destination)
